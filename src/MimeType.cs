@@ -1,0 +1,9 @@
+namespace de.talnolio.reader
+{
+    public enum MimeType
+    {
+        URL,
+        TEXT,
+        VCARD,
+    }
+}
