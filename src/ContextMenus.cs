@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Forms;
-using TALNOLIO_SDK_Common;
-using TALNOLIO_SDK_UFR;
-using TALNOLIO_SDK_PCSC;
-using TALNOLIO_SDK_Common.Model;
+using NFC21_SDK_Common;
+using NFC21_SDK_UFR;
+using NFC21_SDK_PCSC;
+using NFC21_SDK_Common.Model;
 using System.Collections.Generic;
 using NLog;
 using NLog.Config;
