@@ -74,7 +74,7 @@ namespace de.talnolio.reader
                 // These add a UTF-8 charset parameter to the listed vCard properties so the
                 // default viewer decodes non-ASCII text.
                 data = data.Replace("FN:", "FN;CHARSET=utf-8:");
-                data = data.Replace("N:", "N;CHARSET=utf-8:");
+                data = Regex.Replace(data, "^N:", "N;CHARSET=utf-8:", RegexOptions.Multiline);
                 data = data.Replace("TITLE:", "TITLE;CHARSET=utf-8:");
                 data = data.Replace("ORG:", "ORG;CHARSET=utf-8:");
                 data = data.Replace("ADR;POSTAL;WORK:", "ADR;WORK;POSTAL;CHARSET=utf-8:");

@@ -85,8 +85,7 @@ namespace de.talnolio.reader
 
         private void EmptyDownOnSelectedIndexChanged(object sender, EventArgs eventArgs)
         {
-            Properties.Settings.Default.activeTextTagAction = ((ComboBox)sender).SelectedItem.ToString();
-            Properties.Settings.Default.Save();
+            // Empty tags have no setting of their own: their one choice is the nothing action.
         }
 
 

@@ -22,12 +22,11 @@ namespace de.talnolio.reader.Actions
         public void Execute(ExecuteableTag tag)
         {
             LOG.Debug("Sending tag-content as copy/paste input.");
-            string data = Regex.Replace(tag.data, @"[+^%~(){}]", "{$0}");
             Thread t = new Thread(() =>
             {
                 // do your work with clipboard here
                 System.Windows.Clipboard.Clear();
-                System.Windows.Clipboard.SetText(data);
+                System.Windows.Clipboard.SetText(tag.data);
                 System.Windows.Forms.SendKeys.SendWait("^v");
             });
 
