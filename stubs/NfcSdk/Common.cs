@@ -162,18 +162,17 @@ namespace NFC21_SDK_Common
             {
                 try
                 {
-                    var files = Directory.GetFiles(folder, "*.ndef");
-                    var uids = files.Select(Path.GetFileNameWithoutExtension).ToList();
-                    foreach (var uid in present.Keys.Except(uids).ToList())
+                    var files = Directory.GetFiles(folder, "*.ndef").ToDictionary(file => Path.GetFileNameWithoutExtension(file));
+                    foreach (var uid in present.Keys.Except(files.Keys).ToList())
                     {
                         var args = new INfcApi.NfcApiEventArgs { Tag = present[uid] };
                         present.Remove(uid);
                         OnTagRemoved?.Invoke(this, args);
                     }
-                    foreach (var file in files.Where(f => !present.ContainsKey(Path.GetFileNameWithoutExtension(f))))
+                    foreach (var file in files.Where(file => !present.ContainsKey(file.Key)))
                     {
-                        var tag = ReadTag(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
-                        present[tag.UID] = tag;
+                        var tag = ReadTag(file.Key, File.ReadAllBytes(file.Value));
+                        present[file.Key] = tag;
                         OnTagRead?.Invoke(this, new INfcApi.NfcApiEventArgs { Tag = tag });
                     }
                 }
