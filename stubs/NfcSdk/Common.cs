@@ -93,7 +93,7 @@ namespace NFC21_SDK_Common
     /// </summary>
     public abstract class FolderNfcApi : INfcApi
     {
-        public const string ReadersDirVariable = "NFC_READERS_DIR";
+        private const string ReadersDirVariable = "NFC_READERS_DIR";
         private const int PollMilliseconds = 100;
 
         private readonly string kind;

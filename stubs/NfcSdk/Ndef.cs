@@ -17,7 +17,6 @@ namespace NdefLibrary.Ndef
     {
         public TypeNameFormatType TypeNameFormat { get; set; }
         public byte[] Type { get; set; }
-        public byte[] Id { get; set; }
         public byte[] Payload { get; set; }
     }
 
@@ -56,7 +55,7 @@ namespace NdefLibrary.Ndef
 
                 var record = new NdefRecord { TypeNameFormat = (TypeNameFormatType)(header & TnfMask) };
                 record.Type = Slice(data, ref pos, typeLength);
-                record.Id = Slice(data, ref pos, idLength);
+                Slice(data, ref pos, idLength); // the id, which nothing reads
                 record.Payload = Slice(data, ref pos, payloadLength);
                 message.Add(record);
 
