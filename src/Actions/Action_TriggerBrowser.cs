@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 
 namespace de.talnolio.reader.Actions
@@ -11,9 +12,14 @@ namespace de.talnolio.reader.Actions
 
         public void Execute(ExecuteableTag tag)
         {
+            // Like the default action, only an absolute URI that is no file or UNC path is opened.
+            if (!Uri.TryCreate(tag.data, UriKind.Absolute, out Uri uri) || uri.IsFile || uri.IsUnc)
+            {
+                return;
+            }
             var psi = new ProcessStartInfo
             {
-                FileName = tag.data,
+                FileName = uri.AbsoluteUri,
                 UseShellExecute = true
             };
             Process.Start(psi);
