@@ -12,7 +12,7 @@ namespace de.talnolio.reader.Actions
 
         public void Execute(ExecuteableTag tag)
         {
-            MessageBox.Show(Properties.Resources.action_showmessage_dialogtitle, tag.data, MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show(tag.data, Properties.Resources.action_showmessage_dialogtitle, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public string ID()
