@@ -561,13 +561,13 @@ namespace de.talnolio.reader
                     t.data = vcard;
                     ExectuteTagAction(t);
                 }
+            }
 
-                if (Properties.Settings.Default.readUID)
-                {
-                    ExecuteableTag tag2 = new ExecuteableTag();
-                    tag2.data = tag.UID;
-                    sendKeysAction.Execute(tag2);
-                }
+            if (Properties.Settings.Default.readUID)
+            {
+                ExecuteableTag tag2 = new ExecuteableTag();
+                tag2.data = tag.UID;
+                sendKeysAction.Execute(tag2);
             }
         }
 
