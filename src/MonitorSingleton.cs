@@ -387,7 +387,7 @@ namespace de.talnolio.reader
             if (AvailableReader.availableUfrReader.Count > 0)
             {
 
-                    success = StartMonitoringUfr(addressAll);
+                    success |= StartMonitoringUfr(addressAll);
             }
 
             return success;
