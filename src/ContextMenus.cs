@@ -267,8 +267,8 @@ namespace de.talnolio.reader
             {
                 isAboutLoaded = true;
                 var form = new AboutScreen();
+                form.Closed += (s, args) => isAboutLoaded = false;
                 form.Show();
-                isAboutLoaded = false;
             }
         }
 
