@@ -15,6 +15,7 @@ namespace de.talnolio.reader
         public StartScreen()
         {
             InitializeComponent();
+            timer.Tick += timer_Tick;
             new Thread(() =>
             {
                 Thread.CurrentThread.IsBackground = true;
@@ -27,12 +28,12 @@ namespace de.talnolio.reader
             base.OnActivated(e);
 
             timer.Interval = 2000;
-            timer.Tick += timer_Tick;
             timer.Start();
         }
 
         private void timer_Tick(object sender, System.EventArgs e)
         {
+            timer.Stop();
             Close();
         }
     }
