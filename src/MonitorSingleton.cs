@@ -142,7 +142,7 @@ namespace de.talnolio.reader
             Environment.SetEnvironmentVariable(EnvName, "false");
         }
 
-        private void ExectuteTagAction(ExecuteableTag tag)
+        private void ExecuteTagAction(ExecuteableTag tag)
         {
             LOG.Debug("Executing action for tag {0}", tag.mimeType);
 
@@ -496,7 +496,7 @@ namespace de.talnolio.reader
                 ExecuteableTag t = new ExecuteableTag();
                 t.mimeType = MimeType.URL;
                 t.data = destUrl;
-                ExectuteTagAction(t);
+                ExecuteTagAction(t);
             }
 
             String plainText = NdefUtil.GetPlainTextAsString(tag.NdefMessage);
@@ -505,7 +505,7 @@ namespace de.talnolio.reader
                 ExecuteableTag t = new ExecuteableTag();
                 t.mimeType = MimeType.TEXT;
                 t.data = plainText;
-                ExectuteTagAction(t);
+                ExecuteTagAction(t);
             }
 
             String vcard = NdefUtil.GetVCardAsString(tag.NdefMessage);
@@ -514,7 +514,7 @@ namespace de.talnolio.reader
                 ExecuteableTag t = new ExecuteableTag();
                 t.mimeType = MimeType.VCARD;
                 t.data = vcard;
-                ExectuteTagAction(t);
+                ExecuteTagAction(t);
             }
 
             if (Properties.Settings.Default.readUID)
@@ -541,7 +541,7 @@ namespace de.talnolio.reader
                     ExecuteableTag t = new ExecuteableTag();
                     t.mimeType = MimeType.URL;
                     t.data = destUrl;
-                    ExectuteTagAction(t);
+                    ExecuteTagAction(t);
                 }
 
                 String plainText = NdefUtil.GetTextAsString(record);
@@ -550,7 +550,7 @@ namespace de.talnolio.reader
                     ExecuteableTag t = new ExecuteableTag();
                     t.mimeType = MimeType.TEXT;
                     t.data = plainText;
-                    ExectuteTagAction(t);
+                    ExecuteTagAction(t);
                 }
 
                 String vcard = NdefUtil.GetVCardAsString(record);
@@ -559,7 +559,7 @@ namespace de.talnolio.reader
                     ExecuteableTag t = new ExecuteableTag();
                     t.mimeType = MimeType.VCARD;
                     t.data = vcard;
-                    ExectuteTagAction(t);
+                    ExecuteTagAction(t);
                 }
             }
 

@@ -35,7 +35,7 @@ namespace de.talnolio.reader
 
             emptyDropDown.SelectedItem = noAction.Description();
             emptyDropDown.ItemsSource = new ArrayList() { noAction.Description() };
-            emptyDropDown.SelectionChanged += EmptyDownOnSelectedIndexChanged;
+            emptyDropDown.SelectionChanged += EmptyDropDownOnSelectedIndexChanged;
 
             if (Properties.Settings.Default.enterAfterWriting)
             {
@@ -83,7 +83,7 @@ namespace de.talnolio.reader
             Properties.Settings.Default.Save();
         }
 
-        private void EmptyDownOnSelectedIndexChanged(object sender, EventArgs eventArgs)
+        private void EmptyDropDownOnSelectedIndexChanged(object sender, EventArgs eventArgs)
         {
             // Empty tags have no setting of their own: their one choice is the nothing action.
         }
