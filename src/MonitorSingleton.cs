@@ -67,7 +67,7 @@ namespace de.talnolio.reader
             {
                 using (StreamWriter writer = File.CreateText("tag-presence.txt"))
                 {
-                    writer.WriteLine(args.Tag.UID); ;
+                    writer.WriteLine(args.Tag.UID);
                 }
             }
             catch (Exception e)
@@ -77,7 +77,7 @@ namespace de.talnolio.reader
 
             if (((TagPcsc)args.Tag).NdefMessage != null)
             {
-                PrepareTagPcsc(((TagPcsc)args.Tag));
+                PrepareTagPcsc((TagPcsc)args.Tag);
             }
             else
             {
@@ -99,7 +99,7 @@ namespace de.talnolio.reader
             {
                 using (StreamWriter writer = File.CreateText("tag-presence.txt"))
                 {
-                    writer.WriteLine(args.Tag.UID); ;
+                    writer.WriteLine(args.Tag.UID);
                 }
             }
             catch (Exception e)
@@ -109,7 +109,7 @@ namespace de.talnolio.reader
 
             if (((TagUfr)args.Tag).NdefRecords != null && ((TagUfr)args.Tag).NdefRecords.Count > 0)
             {
-                PrepareTagUfr(((TagUfr)args.Tag));
+                PrepareTagUfr((TagUfr)args.Tag);
             }
             else
             {
@@ -131,7 +131,7 @@ namespace de.talnolio.reader
             {
                 using (StreamWriter writer = File.CreateText("tag-presence.txt"))
                 {
-                    writer.Write("none"); ;
+                    writer.Write("none");
                 }
             }
             catch (Exception e)
@@ -397,8 +397,6 @@ namespace de.talnolio.reader
         {
             List<AvailableReader.Reader> availableReaders = AvailableReader.availablePcscReader;
             var devices = sdkPcsc.GetReaders(false);
-            List<NfcDevice> relevantDevices = new List<NfcDevice>();
-            relevantDevices = devices;
 
             foreach (var availableReader in availableReaders)
             {
@@ -418,7 +416,7 @@ namespace de.talnolio.reader
             LOG.Debug("Stop Monitoring Pcsc Devices");
             try
             {
-                var success_Pcsc = sdkPcsc.StopMonitoring(devices);
+                sdkPcsc.StopMonitoring(devices);
             }
             catch (Exception ex)
             {
@@ -462,7 +460,7 @@ namespace de.talnolio.reader
             LOG.Debug("Stop Monitoring uFr Devices");
             try
             {
-                var success_Ufr = sdkUfr.StopMonitoring(relevantDevices);
+                sdkUfr.StopMonitoring(relevantDevices);
             }
             catch (Exception ex)
             {
