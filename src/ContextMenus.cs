@@ -89,8 +89,8 @@ namespace de.talnolio.reader
             List<NfcDevice> ufrReaders = new List<NfcDevice>();
             try {
                 LOG.Debug("Loading UFR-SDK for devices");
-                INfcApi api = new NfcApiUfr();
-                ufrReaders = ((NfcApiUfr)api).GetAllReaders();
+                NfcApiUfr api = new NfcApiUfr();
+                ufrReaders = api.GetAllReaders();
             } catch (Exception e) {
                 LOG.Error("Could not load UFR readers", e);
             }
@@ -159,9 +159,9 @@ namespace de.talnolio.reader
             aboutitem.Click += About_Click;
             menu.Items.Add(aboutitem);
 
-            // second separator
-            ToolStripSeparator separator2 = new ToolStripSeparator();
-            menu.Items.Add(separator2);
+            // separator
+            ToolStripSeparator separator = new ToolStripSeparator();
+            menu.Items.Add(separator);
             
             // exit
             var exit = new ToolStripMenuItem();

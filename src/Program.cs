@@ -9,7 +9,7 @@ namespace de.talnolio.reader
 {
     static class Program
     {
-        private static Mutex m;
+        private static Mutex mutex;
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
         public enum AppMode
@@ -52,7 +52,7 @@ namespace de.talnolio.reader
 
             bool isNewInstance;
 
-            m = new Mutex(true, System.Windows.Forms.Application.ProductName, out isNewInstance);
+            mutex = new Mutex(true, System.Windows.Forms.Application.ProductName, out isNewInstance);
 
             if (isNewInstance)
             {

@@ -20,7 +20,7 @@ namespace de.talnolio.reader
             {
                 Thread.CurrentThread.IsBackground = true;
                 Thread.Sleep(50);
-            }) { }.Start();
+            }).Start();
         }
 
         protected override void OnActivated(EventArgs e)
